@@ -15,7 +15,7 @@ public class SceneLoader : MonoBehaviour
 
     private Animator _animator;
 
-    public static void Load(GameData scene, ObjectFromBundle[] objects)
+    public static void Load(GameData scene, ObjectFromBundle[] objects = null)
     {
         _sceneToLoad = scene;
         _objectsToLoad = objects;
