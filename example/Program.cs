@@ -63,7 +63,9 @@ public static class Program
 			case "show":
 				var t = Named(words[1]).transform;
 				var camera = t.GetComponent<Camera>();
-				Engine.Log($"{words[1]} position {t.position} scale {t.localScale}" + (camera == null ? "" : $" size {camera.orthographicSize:0.00}"));
+				var mask = t.GetComponent<SpriteMask>();
+				Engine.Log($"{words[1]} position {t.position} scale {t.localScale}" + (camera == null ? "" : $" size {camera.orthographicSize:0.00}")
+					+ (mask == null ? "" : $" sorting layers {mask.frontSortingLayerID} {mask.backSortingLayerID}"));
 				return;
 		}
 		Engine.Log($"unknown command: {string.Join(' ', words)}");

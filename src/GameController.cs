@@ -241,6 +241,7 @@ public class GameController : MonoBehaviour
 		// down, otherwise the other side wins.
 		if (_kingKnocked)
 		{
+			_waitingToSettle = false;
 			onClear?.Invoke();
 			yield return new WaitForEndOfFrame();
 			yield return new WaitForEndOfFrame();

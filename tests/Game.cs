@@ -37,9 +37,15 @@ public class Game
 	/// <summary>From the menu into a duel, up to the first turn's start.</summary>
 	public const string ToDuel = ToMenu + "; click DuelButton; frames 40";
 
-	/// <summary>The player whose turn it is (1 or 2): their kubbs glow.</summary>
+	/// <summary>A grab and a swing, then a soft throw; the baton is in flight.</summary>
+	public const string Throw = "press; frames 1; release; frames 10; press; frames 1; release; frames 2";
+
+	/// <summary>Long enough for a thrown baton to fall away and everything to settle.</summary>
+	public const string Settle = "frames 120";
+
+	/// <summary>The player whose turn started first (1 or 2): their kubbs glow.</summary>
 	public static int Thrower(string[] lines) =>
-		int.Parse(Regex.Match(lines.Last(l => Regex.IsMatch(l, @"^P\dKubb\dGlow: GlowStart")), @"^P(\d)").Groups[1].Value);
+		int.Parse(lines.First(l => Regex.IsMatch(l, @"^P\dKubb\dGlow: GlowStart")).Substring(1, 1));
 
 	/// <summary>The numbers printed on the first line that starts so.</summary>
 	public static float[] Numbers(string[] lines, string start) =>
