@@ -33,10 +33,10 @@ public class DuelTests
 		Assert.Equal(new[] { "GrabBaton", "Powering", "ThrowSoft" }, Sounds(lines).Skip(3));
 		Assert.Contains("BatonIndicator(Clone): IsGrabbed = True", lines);
 		Assert.Contains("Sounds(Clone): ThrowUnderway = True", lines);
-		var swing = lines.Where(l => l.StartsWith("Baton(Clone)")).Select(l => Numbers(new[] { l }, "")).ToArray();
+		var swing = lines.Where(l => l.StartsWith("Baton(Clone)")).Select(l => Numbers(l)).ToArray();
 		Assert.NotEqual(swing[0][0], swing[1][0]);
 		Assert.True(swing[3][1] < swing[2][1] - 1);
-		var power = lines.Where(l => l.StartsWith("PowerIndicator(Clone) position")).Select(l => Numbers(new[] { l }, "")[3]).ToArray();
+		var power = lines.Where(l => l.StartsWith("PowerIndicator(Clone) position")).Select(l => Numbers(l)[3]).ToArray();
 		Assert.Equal(new[] { .3f, .89f }, power);
 		Assert.Equal(new[] { "error: ArgumentException: no object named Baton(Clone)", "error: ArgumentException: no object named PowerIndicator(Clone)" },
 			lines.TakeLast(2));
@@ -93,7 +93,7 @@ public class DuelTests
 	public void PowerGrowsToTheMaximumAndThenLetsGoByItself()
 	{
 		var lines = new Game().Play(ToDuel + "; press; frames 1; release; frames 10; press; frames 64; show PowerIndicator(Clone)");
-		Assert.Equal(4, Numbers(lines, "PowerIndicator(Clone) position")[3]);
+		Assert.Equal(4, Numbers(lines.First(l => l.StartsWith("PowerIndicator(Clone) position")))[3]);
 		Assert.Equal(new[] { "Powering", "ThrowStrong" }, Sounds(lines).TakeLast(2));
 		Assert.Contains("stop Powering", lines);
 	}
@@ -136,7 +136,7 @@ public class DuelTests
 	public void TheCameraWidensForAFlyingBatonAndEasesBackAfterTheDelay()
 	{
 		var lines = new Game().Play(ToDuel + $"; {Throw}; {Repeat("frames 2; show Camera", 60)}");
-		var sizes = lines.Where(l => l.StartsWith("Camera")).Select(l => Numbers(new[] { l }, "").Last()).ToArray();
+		var sizes = lines.Where(l => l.StartsWith("Camera")).Select(l => Numbers(l).Last()).ToArray();
 		float widest = sizes.Max();
 		Assert.True(widest > 4.6f);
 		var after = sizes.SkipWhile(s => s < widest).ToArray();

@@ -47,8 +47,8 @@ public class Game
 	public static int Thrower(string[] lines) =>
 		int.Parse(lines.First(l => Regex.IsMatch(l, @"^P\dKubb\dGlow: GlowStart")).Substring(1, 1));
 
-	/// <summary>The numbers printed on the first line that starts so.</summary>
-	public static float[] Numbers(string[] lines, string start) =>
-		Regex.Matches(lines.First(l => l.StartsWith(start)).Substring(start.Length), @"-?\d+\.\d+")
+	/// <summary>The numbers printed on a line.</summary>
+	public static float[] Numbers(string line) =>
+		Regex.Matches(line, @"-?\d+\.\d+")
 			.Select(m => float.Parse(m.Value, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
 }

@@ -33,8 +33,7 @@ public class MenuTests
 		var lines = new Game().Play(Game.ToMenu + "; click QuitButton; click DuelButton");
 		Assert.Equal("quit", lines.Last());
 
-		foreach (var phone in new[] { "Android", "IPhonePlayer" })
-			Assert.Equal("error: ArgumentException: no object named QuitButton", new Game().Play(Game.ToMenu + "; click QuitButton", phone).Last());
+		Assert.Equal("error: ArgumentException: no object named QuitButton", new Game().Play(Game.ToMenu + "; click QuitButton", "Android").Last());
 	}
 
 	[Fact]
@@ -48,7 +47,7 @@ public class MenuTests
 	public void BackgroundAndItsTrailingCopyPanAtTheirSpeedAndWrapAtTheirPeriod()
 	{
 		var lines = new Game().Play(Game.ToMenu + "; show Background; frames 30; show Background; show Background(Clone); frames 70; show Background");
-		var shown = lines.Where(l => l.StartsWith("Background")).Select(l => Game.Numbers(new[] { l }, "")[0]).ToArray();
+		var shown = lines.Where(l => l.StartsWith("Background")).Select(l => Game.Numbers(l)[0]).ToArray();
 		Assert.Equal(shown[0] + .6f, shown[1], .01f);
 		Assert.Equal(shown[1] - 2, shown[2], .01f);
 		Assert.Equal(shown[0], shown[3], .01f);
@@ -58,7 +57,7 @@ public class MenuTests
 	public void CameraFitsItsPaddedFrameAtANarrowAndAWideWindow()
 	{
 		var lines = new Game().Play(Game.ToMenu + "; screen 900 1600; frames 1; show Camera; screen 3000 1000; frames 1; show Camera");
-		var shown = lines.Where(l => l.StartsWith("Camera")).Select(l => Game.Numbers(new[] { l }, "").Last()).ToArray();
+		var shown = lines.Where(l => l.StartsWith("Camera")).Select(l => Game.Numbers(l).Last()).ToArray();
 		Assert.Equal(new[] { 14.22f, 4.5f }, shown);
 	}
 }

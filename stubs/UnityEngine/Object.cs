@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -83,7 +82,7 @@ namespace UnityEngine
 			if (_scene != null && c is MonoBehaviour b)
 			{
 				Engine._behaviours.Add(b);
-				if (SceneManager._building == null && !Engine._cloning)
+				if (SceneManager._building == null)
 					Engine.Wake(b);
 			}
 			return c;
@@ -164,11 +163,7 @@ namespace UnityEngine
 		public Quaternion localRotation { get; set; } = Quaternion.identity;
 		public Vector3 localScale { get; set; } = Vector3.one;
 
-		public Transform parent
-		{
-			get => _parent;
-			set => SetParent(value);
-		}
+		public Transform parent => _parent;
 
 		/// <summary>The world position, through the parent chain's position, rotation about z and scale.</summary>
 		public Vector3 position
