@@ -194,7 +194,7 @@ namespace UnityEngine
 			position = world;
 		}
 
-		/// <summary>Host side: attaches without moving the local values.</summary>
+		/// <summary>For Instantiate: attaches without moving the local values.</summary>
 		internal void Attach(Transform newParent)
 		{
 			_parent = newParent;

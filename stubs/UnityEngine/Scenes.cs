@@ -35,7 +35,7 @@ namespace UnityEngine
 
 	public class AssetBundleCreateRequest : AsyncOperation
 	{
-		internal AssetBundleCreateRequest(AssetBundle bundle) : base(() => { }) => assetBundle = bundle;
+		internal AssetBundleCreateRequest(AssetBundle bundle) : base() => assetBundle = bundle;
 
 		public AssetBundle assetBundle { get; }
 	}
