@@ -209,12 +209,14 @@ public static class World
 
 	private static void Camera(bool shakes)
 	{
-		var camera = Object("Camera");
+		// The shake moves the rig, and MainCamera frames the pieces from inside it.
+		var rig = Object("CameraRig");
+		if (shakes)
+			rig.AddComponent<CameraShake>();
+		var camera = Object("Camera", rig.transform);
 		camera.transform.localPosition = new Vector3(0, 0, -10);
 		camera.AddComponent<Camera>();
 		camera.AddComponent<MainCamera>();
-		if (shakes)
-			camera.AddComponent<CameraShake>();
 	}
 
 	/// <summary>The slot's placeholder, or the tutorial's character, comes before Player, so that it is in place when Player starts.</summary>

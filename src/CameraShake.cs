@@ -29,9 +29,12 @@ public class CameraShake : MonoBehaviour
 
 	private void Update()
 	{
-		// Resetting the force once the shake ends lets the next small hit start a shake again.
+		// Once the shake ends the camera goes back to where it stood, and resetting the force lets
+		// the next small hit start a shake again.
 		if (Time.time > _shakeUntil)
 		{
+			if (_force > 0)
+				transform.position = _originalPos;
 			_force = 0;
 			return;
 		}

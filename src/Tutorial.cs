@@ -160,7 +160,7 @@ public class Tutorial : MonoBehaviour {
 
     private void MaybeWrongKubb(Kubb kubb, Player player) {
         if (player != _player) {
-            _step3.SetBool("Visible", false);
+            (_step == 3 ? _step3 : _step4).SetBool("Visible", false);
             _wrongKubb.SetBool("Visible", true);
             // A knock by the other player shows the warning for a fixed time, after which Update
             // restores the hint.

@@ -35,13 +35,15 @@ public class TutorialTests
 		Assert.Equal(new[] { "TutorialStep2: Visible = False", "TutorialLose: Visible = True" }, Hints(lost).TakeLast(2));
 	}
 
-	[Fact]
-	public void TheWrongKubbWarningGoesAfterTheResetTimeAndBringsTheHintBack()
+	[Theory]
+	[InlineData("knock P1Kubb1", "TutorialStep3")]
+	[InlineData("knock P1Kubb1; knock P1Kubb2; knock P1Kubb3; frames 1", "TutorialStep4")]
+	public void TheWrongKubbWarningTakesTheStepsHintUntilTheResetTimeBringsItBack(string knocks, string hint)
 	{
-		var lines = new Game().Play(ToTutorial + $"; {Throw}; knock P1Kubb1; knock FieldKubb; frames 295; show Ground; frames 10");
+		var lines = new Game().Play(ToTutorial + $"; {Throw}; {knocks}; knock FieldKubb; frames 295; show Ground; frames 10");
 		var after = lines.SkipWhile(l => !l.StartsWith("Ground")).ToArray();
-		Assert.Equal(new[] { "TutorialStep3: Visible = False", "TutorialWrongKubb: Visible = True" }, Hints(lines.Except(after).ToArray()).TakeLast(2));
-		Assert.Equal(new[] { "TutorialStep3: Visible = True", "TutorialWrongKubb: Visible = False" }, Hints(after));
+		Assert.Equal(new[] { $"{hint}: Visible = False", "TutorialWrongKubb: Visible = True" }, Hints(lines.Except(after).ToArray()).TakeLast(2));
+		Assert.Equal(new[] { $"{hint}: Visible = True", "TutorialWrongKubb: Visible = False" }, Hints(after));
 	}
 
 	[Fact]
