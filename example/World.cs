@@ -277,9 +277,10 @@ public static class World
 	private static T Set<T>(this T target, string field, object value)
 	{
 		var type = target.GetType();
-		while (type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
+		FieldInfo f;
+		while ((f = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) == null)
 			type = type.BaseType;
-		type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+		f.SetValue(target, value);
 		return target;
 	}
 }
