@@ -10,7 +10,7 @@ public class Menu : MonoBehaviour
 
     public void InfoButtonPressed()
     {
-        PlayerPrefs.SetInt("tutorialStarted", 1);
+        PlayerPrefs.SetInt(C.PPTutorialStarted, 1);
         // A random ordering followed by First picks one character, and throws if none are
         // available. The keys are written onto the picked entries themselves.
         var rule = C.CharactersAvailable.OrderBy(_ => Random.value).First();
@@ -60,7 +60,7 @@ public class Menu : MonoBehaviour
         _animator.SetBool("MusicOn", Sounds.MusicOn);
         _animator.SetBool("SoundOn", Sounds.SoundOn);
         // The info button glows until the tutorial has been started once.
-        _animator.SetBool("InfoButtonGlow", PlayerPrefs.GetInt("tutorialStarted", 0) == 0);
+        _animator.SetBool("InfoButtonGlow", PlayerPrefs.GetInt(C.PPTutorialStarted, 0) == 0);
         // There is no quit button on mobile.
         if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
         {

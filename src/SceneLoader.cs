@@ -21,7 +21,7 @@ public class SceneLoader : MonoBehaviour
         _objectsToLoad = objects;
         // Build index 1 is the loading scene. FadedIn starts the swap and FadedOut removes the
         // loader.
-        SceneManager.LoadSceneAsync(1, LoadSceneMode.Additive);
+        SceneManager.LoadSceneAsync(C.SceneLoaderIndex, LoadSceneMode.Additive);
     }
 
     public void FadedIn()
@@ -31,7 +31,7 @@ public class SceneLoader : MonoBehaviour
 
     public void FadedOut()
     {
-        SceneManager.UnloadSceneAsync(1);
+        SceneManager.UnloadSceneAsync(C.SceneLoaderIndex);
     }
 
     private void Awake()
@@ -53,7 +53,7 @@ public class SceneLoader : MonoBehaviour
         for (int i = SceneManager.sceneCount - 1; i != -1; --i)
         {
             var scene = SceneManager.GetSceneAt(i);
-            if (scene.buildIndex != 1)
+            if (scene.buildIndex != C.SceneLoaderIndex)
             {
                 unloadOps.Add(SceneManager.UnloadSceneAsync(scene, UnloadSceneOptions.UnloadAllEmbeddedSceneObjects));
             }
