@@ -13,10 +13,10 @@ public class Menu : MonoBehaviour
         PlayerPrefs.SetInt(C.PPTutorialStarted, 1);
         // A random ordering followed by First picks one character, and throws if none are
         // available. The keys are written onto the picked entries themselves.
-        var rule = C.CharactersAvailable.OrderBy(_ => Random.value).First();
-        rule.Left.key = "player1_left";
-        rule.Right.key = "player1_right";
-        SceneLoader.Load(C.GameDataTutorial, new[] { rule.Left, rule.Right });
+        var character = C.CharactersAvailable.OrderBy(_ => Random.value).First();
+        character.Left.key = "player1_left";
+        character.Right.key = "player1_right";
+        SceneLoader.Load(C.GameDataTutorial, new[] { character.Left, character.Right });
     }
 
     public void DuelButtonPressed()
