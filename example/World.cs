@@ -41,7 +41,7 @@ public static class World
 
 		SceneManager.Register(0, "PreGame", () =>
 			new GameObject("PreGame").AddComponent<PreGame>().Set("_preventStripping", new[] { config }));
-		SceneManager.Register(1, "Loader", () =>
+		SceneManager.Register(C.SceneLoaderIndex, "Loader", () =>
 		{
 			var loader = new GameObject("Loader");
 			loader.AddComponent<Animator>().AddEvent("FadeIn", "FadedIn").AddEvent("FadeOut", "FadedOut");
